@@ -1,0 +1,9 @@
+namespace TerminalService.SDK.Models.Devices
+{
+	/// <summary>
+	/// Базовый класс свойств.
+	/// </summary>
+	public class BaseDeviceData
+	{
+	}
+}

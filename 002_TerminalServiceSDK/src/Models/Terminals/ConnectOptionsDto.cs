@@ -1,0 +1,36 @@
+using Newtonsoft.Json;
+using System;
+
+namespace TerminalService.SDK.Models.Terminals
+{
+	/// <summary>
+	/// Same JSON shape as ConnectDTO. Tasks stays empty when the field is missing, but an explicit
+	/// null sets it to null.
+	/// </summary>
+	public class ConnectOptionsDto
+	{
+		/// <summary>
+		/// Идентификатор.
+		/// </summary>
+		[JsonProperty("id")]
+		public Guid Id { get; set; }
+
+		/// <summary>
+		/// Конфигурация подключения к шине событий.
+		/// </summary>
+		[JsonProperty("rabbit_mq_config")]
+		public RabbitMqConfig RabbitMqConfig { get; set; }
+
+		/// <summary>
+		/// Конфигурация.
+		/// </summary>
+		[JsonProperty("config")]
+		public ComponentConfig Config { get; set; }
+
+		/// <summary>
+		/// Задачи.
+		/// </summary>
+		[JsonProperty("tasks")]
+		public TerminalTask[] Tasks { get; set; } = Array.Empty<TerminalTask>();
+	}
+}

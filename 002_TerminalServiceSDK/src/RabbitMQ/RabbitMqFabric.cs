@@ -1,0 +1,45 @@
+using Autofac;
+using MessageBusClient;
+using Serilog;
+using System;
+using TerminalService.SDK.RabbitMQ.Models;
+
+namespace TerminalService.SDK.RabbitMQ
+{
+	/// <summary>
+	/// Resolves IPubSub clients from the Autofac scope, using either the registered configuration
+	/// or one supplied per call.
+	/// </summary>
+	public class RabbitMqFabric
+	{
+		private readonly ILifetimeScope _scope;
+
+		public RabbitMqFabric(ILifetimeScope scope)
+		{
+			_scope = scope;
+		}
+
+		public IPubSub GetClient()
+		{
+			return _scope.Resolve<IPubSub>();
+		}
+
+		public IPubSub GetClient(Action<Configuration> configuration)
+		{
+			var parameter = new TypedParameter(
+				typeof(IConfigurationService)
+				, new ConfigurationService(configuration));
+
+			var loggerParameter = new TypedParameter(typeof(ILogger), _scope.Resolve<ILogger>());
+
+			// The bus is resolved first with the configuration built here and is then handed to
+			// the client.
+			var busParameter = new TypedParameter(typeof(IBusRabbitMQ), _scope.Resolve<IBusRabbitMQ>(parameter, loggerParameter));
+
+			return _scope.Resolve<IPubSub>(
+				parameter,
+				busParameter,
+				loggerParameter);
+		}
+	}
+}
