@@ -28,6 +28,16 @@ namespace TerminalService.SDK.Enums
         /// <summary>
         /// Debug message
         /// </summary>
-        Debug = 99
+        Debug = 99,
+
+        /// <summary>
+        /// Critical message
+        /// </summary>
+        Critical,
+
+        /// <summary>
+        /// Message about something that waits
+        /// </summary>
+        Pending
     }
 }

@@ -196,7 +196,7 @@ namespace TerminalService.SDK.Services
             {
                 TaskEvents.OnNext(JsonConvert.SerializeObject(new
                 {
-                    method = TaskMethod.CreateTask,
+                    method = TaskMethod.CreateTask.GetValue(),
                     data = item
                 }));
             }
@@ -224,6 +224,7 @@ namespace TerminalService.SDK.Services
                 sub.Exclusive = false;
                 sub.AutoDelete = true;
             }, GetData);
+            TasksHandler(connectDTO);
         }
 
         private void CreateTask(JObject jObject)
