@@ -18,5 +18,15 @@ namespace Plugin.App.Models
         /// </summary>
         public double Height { get; }
         public string Comment { get; }
+
+        public EntityPluginViewEvent(T entity, OrderViewState state, DeliveryCancelCauseDto cancelCause, double height,
+            string comment)
+        {
+            Entity = entity;
+            State = state;
+            CancelCause = cancelCause;
+            Height = height;
+            Comment = comment;
+        }
     }
 }

@@ -16,6 +16,7 @@ using Resto.Front.Api.Data.Common;
 using System.Reactive.Disposables;
 using System.Reflection;
 using PluginContext = Resto.Front.Api.PluginContext;
+using INotificationService = Plugin.App.Interfaces.INotificationService;
 using Serilog;
 using TerminalService.SDK.Extensions;
 using TerminalService.SDK.Interfaces;
@@ -46,7 +47,7 @@ namespace Plugin
 
             builder.AddTerminalService(conf =>
             {
-                conf.Server = "http://203.0.113.10:5341";
+                conf.Server = Environment.GetEnvironmentVariable("TERMINAL_SERVICE_SERVER") ?? "http://203.0.113.10:5341";
                 conf.ComponentKey = GeneralConstantsService.PluginName;
                 conf.ComponentToken = "<component-token>";
                 conf.UseDefaultAttributes = true;

@@ -13,15 +13,10 @@ using Plugin.App.Helpers;
 using Plugin.App.Interfaces;
 using Plugin.App.Models;
 using Plugin.App.Models.MQModel;
-using Plugin.App.ViewModel.Widget;
-using Plugin.App.Wpf.Extension;
 using Plugin.App.Wpf.View.Widget;
 using Plugin.Sdk.Services;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
-using Resto.Front.Api.Publisher;
-using Resto.Front.Api.UI;
-using TerminalService.SDK.Entities.PingConfig;
 using TerminalService.SDK.Enums;
 using TerminalService.SDK.Extensions;
 using TerminalService.SDK.Interfaces;
@@ -44,7 +39,7 @@ namespace Plugin.App.Services
         /// </summary>
         private readonly CompositeDisposable _disposable;
         private readonly Terminal _terminal;
-        private readonly IPubSub _client;
+        private IPubSub _client => _terminalService.MessageBusClient;
         private readonly ExchangeDeclareConfig _exchange;
         private bool IsActivated { get; set; }
 
@@ -63,7 +58,7 @@ namespace Plugin.App.Services
             _terminalService = terminalService;
             _disposable = new CompositeDisposable();
             _terminal = operationService.GetMqTerminal();
-            _exchange = new ExchangeDeclareConfig("Terminals", ExchangeType.Fanout);
+            _exchange = new ExchangeDeclareConfig("Terminals", ExchangeType.fanout);
             _random = new Random();
         }
 

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TerminalService.SDK.Enums;
 using TerminalService.SDK.Models.Terminals;
+using TerminalService.SDK.RabbitMQ;
 
 namespace TerminalService.SDK.Interfaces
 {
@@ -18,6 +19,11 @@ namespace TerminalService.SDK.Interfaces
         /// Service notifications are pushed to subscribers on this stream.
         /// </summary>
         ISubject<NotificationMessage> Notifications { get; set; }
+
+        /// <summary>
+        /// The bus client that <see cref="ConnectWithMqAsync"/> opened; null before it.
+        /// </summary>
+        IPubSub? MessageBusClient { get; }
 
         /// <summary>
         /// Get device attributes

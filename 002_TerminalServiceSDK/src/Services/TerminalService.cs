@@ -33,6 +33,7 @@ namespace TerminalService.SDK.Services
         private readonly IFileSystemService _fileSystemService;
         private readonly IDeviceService _deviceService;
         private IPubSub? _messageBusClient;
+        public IPubSub? MessageBusClient => _messageBusClient;
 
         private readonly RetryPolicyOptions _policyOptions = new RetryPolicyOptions()
         {

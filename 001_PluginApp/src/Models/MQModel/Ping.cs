@@ -1,5 +1,4 @@
 using System;
-using TerminalService.SDK.Entities.PingConfig;
 
 namespace Plugin.App.Models.MQModel
 {

@@ -1,0 +1,12 @@
+namespace Plugin.App.Enums
+{
+    /// <summary>
+    /// Sounds played for notifications.
+    /// </summary>
+    public enum SoundType
+    {
+        New,
+        Pending,
+        Overdue
+    }
+}
