@@ -32,13 +32,17 @@ namespace TerminalService.SDK.RabbitMQ
 
 			var loggerParameter = new TypedParameter(typeof(ILogger), _scope.Resolve<ILogger>());
 
-			// The bus is resolved first with the configuration built here and is then handed to
-			// the client.
+			// The bus, the crypto service and the serializer are resolved first with the
+			// configuration built here and are then handed to the client.
 			var busParameter = new TypedParameter(typeof(IBusRabbitMQ), _scope.Resolve<IBusRabbitMQ>(parameter, loggerParameter));
+			var cryptoParameter = new TypedParameter(typeof(ICryptoService), _scope.Resolve<ICryptoService>(parameter, loggerParameter));
+			var serializerParameter = new TypedParameter(typeof(ISerializerService),
+				_scope.Resolve<ISerializerService>(parameter, cryptoParameter, loggerParameter));
 
 			return _scope.Resolve<IPubSub>(
 				parameter,
 				busParameter,
+				serializerParameter,
 				loggerParameter);
 		}
 	}
