@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using System.Reflection;
@@ -152,13 +153,22 @@ namespace Plugin.Sdk.Extensions.Builder
         }
 
         /// <summary>
-        /// Each configuration service of the assembly under its base type. Autofac's scanning skips
-        /// types that cannot load.
+        /// Each configuration service of the assembly under its base type. Types that cannot load
+        /// (WPF views under Mono) are skipped here: Mono raises the failure past Autofac's own scan.
         /// </summary>
         public static ContainerBuilder RegisterServices(this ContainerBuilder builder, Assembly assembly)
         {
-            builder.RegisterAssemblyTypes(assembly)
-                .Where(type => !type.IsAbstract && ConfigurationBase(type) != null)
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(type => type != null).ToArray();
+            }
+
+            builder.RegisterTypes(types.Where(type => !type.IsAbstract && ConfigurationBase(type) != null).ToArray())
                 .As(ConfigurationBase)
                 .SingleInstance();
             return builder;
