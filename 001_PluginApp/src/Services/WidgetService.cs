@@ -148,6 +148,7 @@ namespace Plugin.App.Services
 
         public void Dispose()
         {
+            GC.SuppressFinalize(this);
             Stop();
             _disposable?.Dispose();
         }
