@@ -45,6 +45,7 @@ namespace Clients.General.HttpClient
         {
             try
             {
+                // Mono takes "/api/..." for an absolute file URI, so only http(s) counts as absolute.
                 var uri = Uri.TryCreate(request.Path, UriKind.Absolute, out var absolute) && absolute.Scheme.StartsWith("http")
                     ? absolute
                     : new Uri(_server, request.Path);

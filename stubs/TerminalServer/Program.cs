@@ -1,5 +1,5 @@
 // Starts the stand-in terminal-management server (see TerminalServerStub.cs):
-//   TerminalServer [port] [broker host] [broker port]   (defaults: 5341 127.0.0.1 5672, guest/guest)
+//   TerminalServer [port]   (default 5341; the broker is this machine's, guest/guest on 5672)
 using System;
 using System.Threading;
 using TerminalService.SDK.Models.Terminals;
@@ -13,8 +13,8 @@ namespace TerminalServer
             var port = args.Length > 0 ? int.Parse(args[0]) : 5341;
             var broker = new RabbitMqConfig
             {
-                Host = args.Length > 1 ? args[1] : "127.0.0.1",
-                Port = args.Length > 2 ? int.Parse(args[2]) : 5672,
+                Host = "127.0.0.1",
+                Port = 5672,
                 User = "guest",
                 Password = "guest",
                 Vhost = "/",
