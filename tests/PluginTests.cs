@@ -38,7 +38,8 @@ namespace Backend.Tests
     /// <summary>
     /// The plug-in's container as EntryPoint builds it, but for the WPF line, with the in-memory
     /// host in the host's plug-in context; the services started as FrontPlugin.Run starts them but
-    /// for the widget, which needs WPF.
+    /// for the widget, which needs WPF and is only created first. Disposing unloads the plug-in as
+    /// EntryPoint.Dispose does, so an unload that throws fails the run.
     /// </summary>
     public class PluginFixture : IAsyncLifetime
     {
@@ -46,6 +47,7 @@ namespace Backend.Tests
         public InMemoryHost Host { get; private set; }
         public TerminalServerStub Server { get; private set; }
         public IContainer Container { get; private set; }
+        private readonly FrontPlugin _frontPlugin = new FrontPlugin();
         public DeliveryCancelCause DeleteData { get; } = new DeliveryCancelCause { Id = Guid.NewGuid(), Name = "Удаление данных" };
         public DeliveryCancelCause Refused { get; } = new DeliveryCancelCause { Id = Guid.NewGuid(), Name = "Клиент отказался" };
 
@@ -67,23 +69,23 @@ namespace Backend.Tests
             Environment.SetEnvironmentVariable("TERMINAL_SERVICE_SERVER", Server.Url);
 
             var subscription = new CompositeDisposable();
-            var frontPlugin = new FrontPlugin();
             var assembly = typeof(FrontPlugin).Assembly;
             Container = new ContainerBuilder()
                 .AddIiko()
-                .AddLogger(configure: () => new LoggerConfiguration().WriteTo.Sink(Logs), tagsFactory: frontPlugin.GetTags)
+                .AddLogger(configure: () => new LoggerConfiguration().WriteTo.Sink(Logs), tagsFactory: _frontPlugin.GetTags)
                 .AddAndRegisterWorkers(assembly, subscription)
                 .AddAndRegisterHandlers(assembly, subscription)
                 .AddGeneralConstantsService<GeneralConstantsService>()
                 .RegisterScreens(assembly)
                 .RegisterServices(assembly)
                 .AddAndRegisterPaymentProcessors(assembly, subscription)
-                .AddPluginConfigurations(frontPlugin)
+                .AddPluginConfigurations(_frontPlugin)
                 .Build(ContainerBuildOptions.None)
                 .SetContainerToLocator(Plugin.Sdk.Wpf.PluginContext.SetContainer)
                 .SetReactiveLifetimeScope()
                 .CreateAllWithPrecreationAttribute();
 
+            Container.Resolve<IWidgetService>();
             Container.Resolve<ICauseService>().Start();
             Container.Resolve<IOrderService>().Start();
             Container.Resolve<INotificationService>().Start();
@@ -92,8 +94,8 @@ namespace Backend.Tests
 
         public Task DisposeAsync()
         {
-            try { Container.Dispose(); }
-            catch (Exception) { /* the widget's stop message after the bus is gone */ }
+            _frontPlugin.Stop(Container);
+            Container.Dispose();
             Server.Dispose();
             return Task.CompletedTask;
         }

@@ -149,7 +149,9 @@ namespace Plugin.App.Services
         public void Dispose()
         {
             GC.SuppressFinalize(this);
-            Stop();
+            // FrontPlugin.Stop has already published the stop; the bus may be disposed by now.
+            if (_terminal.IsStarted == true)
+                Stop();
             _disposable?.Dispose();
         }
     }
