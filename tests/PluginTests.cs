@@ -108,8 +108,8 @@ namespace Backend.Tests
         public PluginTests(PluginFixture fixture) => _f = fixture;
 
         /// <summary>
-        /// Sound is left off: under Mono a missing sound file fails on a pool thread and ends the
-        /// process, where .NET Framework throws into the service's catch.
+        /// Sound is left off: under Mono the backslashes of the sound path do not split it, so the
+        /// file is not found, and a missing file fails on a pool thread and ends the process.
         /// </summary>
         [Fact]
         public void Settings_AreSavedReadBack_AndSeenByNotifications()
