@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Autofac;
+using RabbitMQ.Client.Exceptions;
 using TerminalService.SDK.RabbitMQ;
 using TerminalService.SDK.RabbitMQ.Enums;
 using TerminalService.SDK.RabbitMQ.Models;
@@ -29,24 +30,34 @@ namespace Backend.Tests
             return bytes;
         }
 
+        private static void Local(Configuration conf)
+        {
+            conf.Host = "127.0.0.1";
+            conf.UserName = "guest";
+            conf.Password = "guest";
+            conf.VHost = "/";
+        }
+
         /// <summary>
-        /// A client from its own container, as a caller gets one from RabbitMqFabric.
+        /// The fabric of its own container, whose registered bus is the local broker.
         /// </summary>
-        private static IPubSub Client(bool crypto)
+        private static RabbitMqFabric Fabric()
         {
             var builder = new ContainerBuilder();
             builder.RegisterInstance(new LogSink().CreateLogger());
-            builder.RegisterModule<RabbitMQClientModule>();
-            return builder.Build().Resolve<RabbitMqFabric>().GetClient(conf =>
-            {
-                conf.Host = "127.0.0.1";
-                conf.UserName = "guest";
-                conf.Password = "guest";
-                conf.VHost = "/";
-                conf.UseCryptoMessage = crypto;
-                conf.CryptoProperty = crypto ? new CryptoProperty(CryptoType.Aes, Key, Iv) : null;
-            });
+            builder.RegisterModule(new RabbitMQClientModule(Local));
+            return builder.Build().Resolve<RabbitMqFabric>();
         }
+
+        /// <summary>
+        /// A client from its own container, as a caller gets one from RabbitMqFabric.
+        /// </summary>
+        private static IPubSub Client(bool crypto) => Fabric().GetClient(conf =>
+        {
+            Local(conf);
+            conf.UseCryptoMessage = crypto;
+            conf.CryptoProperty = crypto ? new CryptoProperty(CryptoType.Aes, Key, Iv) : null;
+        });
 
         [Fact]
         public async Task PlainMessage_RoundTrips_WithSnowflakeIds()
@@ -63,6 +74,15 @@ namespace Backend.Tests
             Assert.Equal(new[] { "first", "second" }, received.Select(m => m.Body.Text));
             var ids = received.Select(m => long.Parse(m.Properties.MessageId)).ToArray();
             Assert.True(ids[1] > ids[0]);
+        }
+
+        [Fact]
+        public void PerCallConfiguration_IsTheOneConnectedTo()
+        {
+            var fabric = Fabric();
+            fabric.GetClient();
+
+            Assert.Throws<BrokerUnreachableException>(() => fabric.GetClient(conf => { Local(conf); conf.Port = 1; }));
         }
 
         [Fact]

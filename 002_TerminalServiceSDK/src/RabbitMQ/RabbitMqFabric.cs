@@ -26,15 +26,20 @@ namespace TerminalService.SDK.RabbitMQ
 
 		public IPubSub GetClient(Action<Configuration> configuration)
 		{
+			var configurationService = new ConfigurationService(configuration);
 			var parameter = new TypedParameter(
 				typeof(IConfigurationService)
-				, new ConfigurationService(configuration));
+				, configurationService);
 
 			var loggerParameter = new TypedParameter(typeof(ILogger), _scope.Resolve<ILogger>());
 
-			// The bus, the crypto service and the serializer are resolved first with the
-			// configuration built here and are then handed to the client.
-			var busParameter = new TypedParameter(typeof(IBusRabbitMQ), _scope.Resolve<IBusRabbitMQ>(parameter, loggerParameter));
+			// The registered bus is a single instance that keeps the configuration it was first
+			// made with, so this configuration gets a bus of its own, disposed with the scope. It,
+			// the crypto service and the serializer are made first with the configuration built
+			// here and are then handed to the client.
+			var bus = new BusRabbitMQ(_scope.Resolve<ILogger>(), configurationService);
+			_scope.Disposer.AddInstanceForDisposal(bus);
+			var busParameter = new TypedParameter(typeof(IBusRabbitMQ), bus);
 			var cryptoParameter = new TypedParameter(typeof(ICryptoService), _scope.Resolve<ICryptoService>(parameter, loggerParameter));
 			var serializerParameter = new TypedParameter(typeof(ISerializerService),
 				_scope.Resolve<ISerializerService>(parameter, cryptoParameter, loggerParameter));
