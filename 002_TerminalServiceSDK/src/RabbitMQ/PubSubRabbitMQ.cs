@@ -97,14 +97,19 @@ namespace TerminalService.SDK.RabbitMQ
 			property(settings);
 
 			var exchangeName = GetExchangeName<TBody>(settings.Exchange?.Name);
-			// With no exchange configured, this declares a durable topic exchange named after
-			// TBody that is not auto-deleted.
-			ExchangeDeclare(settings.Exchange ?? new ExchangeDeclareConfig(exchangeName));
-			_client.BasicPublish(
-				exchangeName
-				, settings.RouteKey
-				, GetProperties<TBody>(headers)
-				, _serializerService.Serialize(message));
+			// The channel is shared by every client of the bus, and the client library forbids
+			// concurrent publishes on one channel, so they run one at a time.
+			lock (_client)
+			{
+				// With no exchange configured, this declares a durable topic exchange named after
+				// TBody that is not auto-deleted.
+				ExchangeDeclare(settings.Exchange ?? new ExchangeDeclareConfig(exchangeName));
+				_client.BasicPublish(
+					exchangeName
+					, settings.RouteKey
+					, GetProperties<TBody>(headers)
+					, _serializerService.Serialize(message));
+			}
 		}
 
 		public async Task PublishAsync<TBody>(
