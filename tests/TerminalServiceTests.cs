@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -27,7 +28,7 @@ namespace Backend.Tests
 
     /// <summary>
     /// One terminal service as AddTerminalService builds it, connected once: the location lookup
-    /// fails here after its retries, about 100 s a call.
+    /// cannot be reached here.
     /// </summary>
     public class TerminalFixture : IAsyncLifetime
     {
@@ -39,6 +40,7 @@ namespace Backend.Tests
         public Guid TerminalId { get; private set; }
         public List<KeyValuePair<string, string>> Attributes { get; private set; }
         public ConnectDTO Connect { get; private set; }
+        public TimeSpan ConnectTime { get; private set; }
         public ConcurrentQueue<TerminalTask<JObject>> PendingTasks { get; } = new ConcurrentQueue<TerminalTask<JObject>>();
         public ConcurrentQueue<TerminalTask<JObject>> Tasks { get; } = new ConcurrentQueue<TerminalTask<JObject>>();
         public ConcurrentQueue<NotificationMessage> Notifications { get; } = new ConcurrentQueue<NotificationMessage>();
@@ -75,7 +77,13 @@ namespace Backend.Tests
             await Service.UpdateConfigAsync(new Greeting { Text = "hello" });
             Server.PostMessage(TerminalId, Component, "{'method':'create_task','data':{'method':'pending-method'}}");
             var attributes = Task.Run(() => Service.GetAttributes());
-            var connect = Task.Run(() => Service.ConnectAsync(TerminalId, Component));
+            var watch = Stopwatch.StartNew();
+            var connect = Task.Run(async () =>
+            {
+                var dto = await Service.ConnectAsync(TerminalId, Component);
+                ConnectTime = watch.Elapsed;
+                return dto;
+            });
             await Task.Run(() => Service.ConnectWithMqAsync());
             Attributes = await attributes;
             Connect = await connect;
@@ -124,6 +132,7 @@ namespace Backend.Tests
             Assert.Equal(5672, _f.Connect.RabbitMqConfig.Port);
             Assert.Equal("hello", (string)((JObject)_f.Connect.Config.Data)["Text"]);
             Assert.Contains(_f.Connect.Tasks, task => task.Method == "pending-method" && task.Status == TerminalTaskStatus.InProcess);
+            Assert.True(_f.ConnectTime < TimeSpan.FromSeconds(30), $"connect took {_f.ConnectTime}");
         }
 
         [Fact]

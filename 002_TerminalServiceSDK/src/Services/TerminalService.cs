@@ -88,8 +88,10 @@ namespace TerminalService.SDK.Services
                     ContentType = ContentType.NoBody,
                 };
 
+                // One attempt: ten retries 10 s apart would hold up GetAttributes, and so every
+                // connect, for about 100 s while the lookup cannot be reached.
                 var response = _httpClientFabric.Client()
-                    .ExecuteWithRetryAsync<LocationResponse>(request, _policyOptions)
+                    .ExecuteAsync<LocationResponse>(request)
                     .Result;
 
                 if (!response.IsSuccess) throw response.Exception;
