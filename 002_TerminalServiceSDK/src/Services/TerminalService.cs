@@ -119,7 +119,7 @@ namespace TerminalService.SDK.Services
         {
             try
             {
-                var content = new MultipartFormDataContent()
+                using var content = new MultipartFormDataContent()
                 {
                     { new StringContent(terminalTaskStatus.ToString()), "status" },
                     { new StringContent(JsonConvert.SerializeObject(result)), "result" },
@@ -141,8 +141,10 @@ namespace TerminalService.SDK.Services
                     Body = content,
                 };
 
-                await _httpClientFabric.Client()
+                var response = await _httpClientFabric.Client()
                     .ExecuteWithRetryAsync<string>(request, _policyOptions, cancellationToken);
+
+                if (!response.IsSuccess) throw response.Exception;
             }
             catch (Exception e)
             {
@@ -176,7 +178,7 @@ namespace TerminalService.SDK.Services
 
                 if (response.Body?.Config?.Key?.Contains(componentName) == true)
                 {
-                    TaskEvents.OnNext(JsonConvert.SerializeObject(new
+                    UpdateConfiguration.OnNext(JObject.FromObject(new
                     {
                         method = "update_config",
                         data = response.Body.Config
