@@ -131,19 +131,32 @@ namespace Backend.Tests
             Assert.Same(config, seen.GetValue(notifications));
         }
 
+        /// <summary>
+        /// A notification sent while the service is stopped is not scheduled, and one sent after
+        /// a new Start is.
+        /// </summary>
         [Fact]
         public void TerminalNotification_IsListedWithItsLevel_UntilItsLifetimeEnds()
         {
+            var service = _f.Container.Resolve<INotificationService>();
+            var terminal = _f.Container.Resolve<ITerminalService>();
             IReadOnlyCollection<NotificationDto> items = Array.Empty<NotificationDto>();
-            using (_f.Container.Resolve<INotificationService>().NotificationListConnect().ToCollection().Subscribe(list => items = list))
+            using (service.NotificationListConnect().ToCollection().Subscribe(list => items = list))
             {
-                _f.Container.Resolve<ITerminalService>().Notifications.OnNext(new NotificationMessage { Title = "Soon", Message = "Order 1" });
+                terminal.Notifications.OnNext(new NotificationMessage { Title = "Soon", Message = "Order 1" });
 
                 Eventually(() => items.Any(n => n.Title == "Soon"));
                 var item = items.Single(n => n.Title == "Soon");
                 Assert.Equal(NotificationLevel.Information, item.Level);
                 Assert.False(string.IsNullOrEmpty(item.Create));
                 Eventually(() => items.All(n => n.Title != "Soon"), 15);
+
+                service.Stop();
+                terminal.Notifications.OnNext(new NotificationMessage { Title = "Stopped" });
+                service.Start();
+                terminal.Notifications.OnNext(new NotificationMessage { Title = "Restarted" });
+                Eventually(() => items.All(n => n.Title != "Restarted"), 15);
+                Assert.Contains(items, n => n.Title == "Stopped");
             }
         }
 

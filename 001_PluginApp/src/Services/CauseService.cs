@@ -120,6 +120,7 @@ namespace Plugin.App.Services
 
         public void Dispose()
         {
+            _disposable?.Dispose();
             _cancelCauses?.Dispose();
         }
     }

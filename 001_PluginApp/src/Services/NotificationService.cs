@@ -137,13 +137,15 @@ namespace Plugin.App.Services
                         _notificationList.Remove(e);
                         _logger?.Information("Notification {0} life cycle is die", e.Id);
                     }
-                });
+                })
+                .DisposeWith(_disposable);
             _logger?.Information("Notification service is started");
         }
 
         public void Stop()
         {
-            _disposable?.Dispose();
+            // Cleared, not disposed, so that Start can schedule again.
+            _disposable?.Clear();
         }
 
         private Dictionary<NotificationLevel, TimeSpan> LifeCycleTime { get; set; }
