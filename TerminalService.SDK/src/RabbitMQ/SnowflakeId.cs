@@ -29,7 +29,7 @@ namespace TerminalService.SDK.RabbitMQ
 			_workerId = workerId << 53;
 		}
 
-		private long _workerId { get; }
+		private readonly long _workerId;
 
 		/// <summary>
 		/// Lazy singleton with double-checked locking. CAP_WORKERID is used when it parses; a
@@ -59,16 +59,13 @@ namespace TerminalService.SDK.RabbitMQ
 				WaitIfNecessary();
 				// The mask keeps the low 53 bits, so the counter cannot spill into the worker
 				// bits.
-				var num = _timestampAndSequence & 9007199254740991L;
-				return _workerId | num;
+				return _workerId | (_timestampAndSequence & TimestampAndSequenceMask);
 			}
 		}
 
 		private void InitTimestampAndSequence()
 		{
-			var timestamp = GetNewestTimestamp();
-			var num = timestamp << SequenceBits;
-			_timestampAndSequence = num;
+			_timestampAndSequence = GetNewestTimestamp() << SequenceBits;
 		}
 
 		private void WaitIfNecessary()
