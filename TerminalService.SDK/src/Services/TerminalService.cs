@@ -19,7 +19,6 @@ using TerminalService.SDK.Interfaces;
 using TerminalService.SDK.Models.Terminals;
 using TerminalService.SDK.RabbitMQ;
 using TerminalService.SDK.RabbitMQ.Models;
-using TaskStatus = TerminalService.SDK.Enums.TerminalTaskStatus;
 
 namespace TerminalService.SDK.Services
 {
@@ -77,7 +76,7 @@ namespace TerminalService.SDK.Services
         private ISubject<JObject> UpdateConfiguration { get; set; }
         private ISubject<KeyValuePair<string, object>> UpdateConfigurationValue { get; set; }
 
-        private (double latitude, double longitude) GetCoordinatesAsync()
+        private (double latitude, double longitude) GetCoordinates()
         {
             try
             {
@@ -113,7 +112,7 @@ namespace TerminalService.SDK.Services
         /// <param name="terminalTaskStatus">Статус обработки задачи</param>
         /// <param name="result">Результат выполнения задачи</param>
         /// <param name="filePath">Путь к файлу</param>
-        public async Task TaskCompleteAsync<TResult>(Guid taskId, TaskStatus terminalTaskStatus, TResult result,
+        public async Task TaskCompleteAsync<TResult>(Guid taskId, TerminalTaskStatus terminalTaskStatus, TResult result,
             string? filePath = null, CancellationToken cancellationToken = default)
             where TResult : class
         {
@@ -196,7 +195,7 @@ namespace TerminalService.SDK.Services
 
         private void TasksHandler(ConnectDTO connectDTO)
         {
-            var queue = connectDTO?.Tasks?.Where(item => item?.Status == TaskStatus.InProcess);
+            var queue = connectDTO?.Tasks?.Where(item => item?.Status == TerminalTaskStatus.InProcess);
             foreach (var item in queue)
             {
                 TaskEvents.OnNext(JsonConvert.SerializeObject(new
@@ -210,25 +209,24 @@ namespace TerminalService.SDK.Services
         public async Task ConnectWithMqAsync()
         {
             var connectDTO = await ConnectAsync(_configuration.TerminalId, _configuration.ComponentKey);
-            var connectData = connectDTO;
 
-            var queeuName = $"{_configuration.TerminalId}-{_configuration.ComponentKey}";
+            var queueName = $"{_configuration.TerminalId}-{_configuration.ComponentKey}";
 
             _messageBusClient = _rabbitMqFabric.GetClient(new Action<SDK.RabbitMQ.Models.Configuration>(conf =>
             {
-                conf.Host = connectData.RabbitMqConfig.Host;
-                conf.Port = connectData.RabbitMqConfig.Port;
-                conf.UserName = connectData.RabbitMqConfig.User;
-                conf.Password = connectData.RabbitMqConfig.Password;
-                conf.VHost = connectData.RabbitMqConfig.Vhost;
+                conf.Host = connectDTO.RabbitMqConfig.Host;
+                conf.Port = connectDTO.RabbitMqConfig.Port;
+                conf.UserName = connectDTO.RabbitMqConfig.User;
+                conf.Password = connectDTO.RabbitMqConfig.Password;
+                conf.VHost = connectDTO.RabbitMqConfig.Vhost;
                 conf.UseCryptoMessage = false;
             }));
             _messageBusClient.Subscribe<string>(sub =>
             {
-                sub.Queue = queeuName;
+                sub.Queue = queueName;
                 sub.Exclusive = false;
                 sub.AutoDelete = true;
-            }, GetData);
+            }, HandleMessage);
             TasksHandler(connectDTO);
         }
 
@@ -314,7 +312,7 @@ namespace TerminalService.SDK.Services
             }
         }
 
-        private void GetData(IMessage<string> message)
+        private void HandleMessage(IMessage<string> message)
         {
             try
             {
@@ -324,11 +322,11 @@ namespace TerminalService.SDK.Services
                 if (method.ToLower().Contains("create_task"))
                 {
                     var task = JsonConvert.DeserializeObject<TerminalTask>(jObject["data"].ToString());
-                    var expirationDate = task?.CreatedAt.AddSeconds((double) task.RelativeExpiration);
+                    var expirationDate = task?.CreatedAt.AddSeconds(task.RelativeExpiration);
                     var dateNow = DateTimeOffset.Now;
                     if (expirationDate < dateNow)
                     {
-                        TaskCompleteAsync(task.Id, TaskStatus.Failed,
+                        TaskCompleteAsync(task.Id, TerminalTaskStatus.Failed,
                             new
                             {
                                 Message = $"Task received by handler expired. Expiration time: {expirationDate}, " +
@@ -391,11 +389,11 @@ namespace TerminalService.SDK.Services
                         var task = JsonConvert
                             .DeserializeObject<TerminalMessage<TerminalTask<TPayload>>>(text)
                             .Data;
-                        var expirationDate = task.CreatedAt.AddSeconds((double) task.RelativeExpiration);
+                        var expirationDate = task.CreatedAt.AddSeconds(task.RelativeExpiration);
                         var dateNow = DateTimeOffset.UtcNow;
                         if (expirationDate < dateNow)
                         {
-                            await TaskCompleteAsync(taskId, TaskStatus.Failed,
+                            await TaskCompleteAsync(taskId, TerminalTaskStatus.Failed,
                                 new
                                 {
                                     Message =
@@ -414,7 +412,7 @@ namespace TerminalService.SDK.Services
                     catch (Exception e)
                     {
                         _logger.Error(e, "[TerminalService] {ErrorMessage}", e.Message);
-                        await TaskCompleteAsync(taskId, TaskStatus.Failed, e);
+                        await TaskCompleteAsync(taskId, TerminalTaskStatus.Failed, e);
                     }
                 });
         }
@@ -441,7 +439,7 @@ namespace TerminalService.SDK.Services
 
             #region Define location
 
-            var coordinates = GetCoordinatesAsync();
+            var coordinates = GetCoordinates();
             listAttributes.TryAdd("Device.Coordinates.Latitude", coordinates.latitude.ToString());
             listAttributes.TryAdd("Device.Coordinates.Longitude", coordinates.longitude.ToString());
 
@@ -455,7 +453,7 @@ namespace TerminalService.SDK.Services
         public async Task UpdateAttributesAsync(List<KeyValuePair<string, string>> request,
             CancellationToken cancellationToken = default)
         {
-            var url = new Request
+            var httpRequest = new Request
             {
                 Path = $"/api/v1/terminals/{_configuration.TerminalId}/attributes",
                 Method = HttpMethod.Put,
@@ -463,7 +461,7 @@ namespace TerminalService.SDK.Services
                 ContentType = ContentType.Json,
                 Body = request
             };
-            await _httpClientFabric.Client().ExecuteAsync<string>(url, cancellationToken);
+            await _httpClientFabric.Client().ExecuteAsync<string>(httpRequest, cancellationToken);
         }
     }
 }
