@@ -17,14 +17,14 @@ namespace TerminalService.SDK.Extensions
             {
                 // Only the first property that matches is used; a null key throws here and ends up
                 // in the catch.
-                System.Reflection.PropertyInfo mapsedValue = config.GetType().GetProperties().FirstOrDefault(entity => entity.GetAttrValueOrName().ToLower().Equals(newValue.Key.ToLower()));
-                if (mapsedValue != null)
+                System.Reflection.PropertyInfo matchedProperty = config.GetType().GetProperties().FirstOrDefault(entity => entity.GetAttrValueOrName().ToLower().Equals(newValue.Key.ToLower()));
+                if (matchedProperty != null)
                 {
                     // Nullable properties are converted to their underlying type, for example a
                     // value of "5" for an int? becomes 5. A null value for a value type fails and
                     // is swallowed.
-                    Type t = Nullable.GetUnderlyingType(mapsedValue.PropertyType) ?? mapsedValue.PropertyType;
-                    mapsedValue.SetValue(config, Convert.ChangeType(newValue.Value, t), null);
+                    Type t = Nullable.GetUnderlyingType(matchedProperty.PropertyType) ?? matchedProperty.PropertyType;
+                    matchedProperty.SetValue(config, Convert.ChangeType(newValue.Value, t), null);
                 }
 
                 return config;
@@ -47,11 +47,11 @@ namespace TerminalService.SDK.Extensions
 
                 foreach (KeyValuePair<string, object> newValue in newValues)
                 {
-                    System.Reflection.PropertyInfo mapsedValue = propertyInfos.FirstOrDefault(entity => entity.GetAttrValueOrName().ToLower().Equals(newValue.Key.ToLower()));
-                    if (mapsedValue != null)
+                    System.Reflection.PropertyInfo matchedProperty = propertyInfos.FirstOrDefault(entity => entity.GetAttrValueOrName().ToLower().Equals(newValue.Key.ToLower()));
+                    if (matchedProperty != null)
                     {
-                        Type t = Nullable.GetUnderlyingType(mapsedValue.PropertyType) ?? mapsedValue.PropertyType;
-                        mapsedValue.SetValue(config, Convert.ChangeType(newValue.Value, t), null);
+                        Type t = Nullable.GetUnderlyingType(matchedProperty.PropertyType) ?? matchedProperty.PropertyType;
+                        matchedProperty.SetValue(config, Convert.ChangeType(newValue.Value, t), null);
                     }
                 }
 

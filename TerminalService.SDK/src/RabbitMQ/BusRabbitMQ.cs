@@ -2,8 +2,6 @@ using System;
 using RabbitMQ.Client;
 using Serilog;
 using MessageBusClient;
-using IConnection = RabbitMQ.Client.IConnection;
-using IModel = RabbitMQ.Client.IModel;
 
 namespace TerminalService.SDK.RabbitMQ
 {

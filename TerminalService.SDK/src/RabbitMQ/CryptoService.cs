@@ -112,9 +112,9 @@ namespace TerminalService.SDK.RabbitMQ
                     throw new ArgumentNullException("Not found crypto type - " + _cryptoType);
                 }
 
-                var dencrypt = _decryptHandlers[_cryptoType];
+                var decrypt = _decryptHandlers[_cryptoType];
 
-                return dencrypt(data);
+                return decrypt(data);
             }
             catch (Exception e)
             {

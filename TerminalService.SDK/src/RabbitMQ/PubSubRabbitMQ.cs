@@ -141,16 +141,16 @@ namespace TerminalService.SDK.RabbitMQ
 			// Without a route key, the queue name is used as the binding key.
 			_client.QueueBind(queue.QueueName, exchangeName, settings.RouteKey ?? queue.QueueName);
 			var consumer = new EventingBasicConsumer(_client);
-			consumer.Received += (sender, messageHandler) =>
+			consumer.Received += (sender, delivery) =>
 			{
-				var result = _serializerService.Deserialize<TBody>(messageHandler.Body.ToArray());
-				_logger?.Debug($"[{messageHandler.BasicProperties.MessageId}] Receive message: " +
-					$"\r\nExchange: [{messageHandler.Exchange}]" +
+				var result = _serializerService.Deserialize<TBody>(delivery.Body.ToArray());
+				_logger?.Debug($"[{delivery.BasicProperties.MessageId}] Receive message: " +
+					$"\r\nExchange: [{delivery.Exchange}]" +
 					$"\r\nQueue: [{queue.QueueName}]" +
-					$"\r\nRouteKey: [{messageHandler.RoutingKey}]\r\n" +
+					$"\r\nRouteKey: [{delivery.RoutingKey}]\r\n" +
 					$"Body: {result}");
 
-				onMessage.Invoke(new Message<TBody>(messageHandler.BasicProperties, result));
+				onMessage.Invoke(new Message<TBody>(delivery.BasicProperties, result));
 			};
 
 			// Auto-acknowledge is on, so a message is not redelivered when deserialization or

@@ -27,7 +27,7 @@ namespace TerminalService.SDK.RabbitMQ
 		public IPubSub GetClient(Action<Configuration> configuration)
 		{
 			var configurationService = new ConfigurationService(configuration);
-			var parameter = new TypedParameter(
+			var configurationParameter = new TypedParameter(
 				typeof(IConfigurationService)
 				, configurationService);
 
@@ -40,12 +40,12 @@ namespace TerminalService.SDK.RabbitMQ
 			var bus = new BusRabbitMQ(_scope.Resolve<ILogger>(), configurationService);
 			_scope.Disposer.AddInstanceForDisposal(bus);
 			var busParameter = new TypedParameter(typeof(IBusRabbitMQ), bus);
-			var cryptoParameter = new TypedParameter(typeof(ICryptoService), _scope.Resolve<ICryptoService>(parameter, loggerParameter));
+			var cryptoParameter = new TypedParameter(typeof(ICryptoService), _scope.Resolve<ICryptoService>(configurationParameter, loggerParameter));
 			var serializerParameter = new TypedParameter(typeof(ISerializerService),
-				_scope.Resolve<ISerializerService>(parameter, cryptoParameter, loggerParameter));
+				_scope.Resolve<ISerializerService>(configurationParameter, cryptoParameter, loggerParameter));
 
 			return _scope.Resolve<IPubSub>(
-				parameter,
+				configurationParameter,
 				busParameter,
 				serializerParameter,
 				loggerParameter);

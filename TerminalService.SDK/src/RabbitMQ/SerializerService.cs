@@ -52,13 +52,13 @@ namespace TerminalService.SDK.RabbitMQ
 				if (data == null || data.Length == 0)
 					throw new SerializationException("Не возможно преобразовать данные");
 
-				var dataCrypto = Encoding.UTF8.GetString(data);
+				var text = Encoding.UTF8.GetString(data);
 				// A string target gets the raw text instead of being parsed as JSON, so an
 				// unquoted payload is accepted.
 				if (typeof(T) == typeof(string))
-					return (T)(object)dataCrypto;
+					return (T)(object)text;
 
-				return JsonConvert.DeserializeObject<T>(dataCrypto);
+				return JsonConvert.DeserializeObject<T>(text);
 			}
 			catch (Exception ex)
 			{

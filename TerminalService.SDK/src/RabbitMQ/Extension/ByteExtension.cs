@@ -98,8 +98,8 @@ namespace TerminalService.SDK.RabbitMQ.Extension
 				if (data == null || data.Length == 0)
 					throw new SerializationException("Не возможно преобразовать данные");
 
-				var dataCrypto = Encoding.UTF8.GetString(data);
-				return JsonConvert.DeserializeObject<T>(dataCrypto);
+				var text = Encoding.UTF8.GetString(data);
+				return JsonConvert.DeserializeObject<T>(text);
 			}
 			catch (Exception)
 			{
