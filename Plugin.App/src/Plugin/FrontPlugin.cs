@@ -62,17 +62,17 @@ namespace Plugin
             container.Resolve<IOrderService>().Start();
             container.Resolve<INotificationService>().Start();
 
-            var ts = container.Resolve<ITerminalService>();
+            var terminalService = container.Resolve<ITerminalService>();
             
             
-            var defaultAttributes = ts.GetAttributes();
+            var defaultAttributes = terminalService.GetAttributes();
             defaultAttributes.AddRange(GetAttributes(container));
 
-            ts.UpdateAttributesAsync(defaultAttributes)
+            terminalService.UpdateAttributesAsync(defaultAttributes)
                 .ConfigureAwait(false)
                 .GetAwaiter()
                 .GetResult();
-            ts.ConnectWithMqAsync().ConfigureAwait(false).GetAwaiter().GetResult();
+            terminalService.ConnectWithMqAsync().ConfigureAwait(false).GetAwaiter().GetResult();
         }
 
         public void Stop(IContainer container)
@@ -95,7 +95,7 @@ namespace Plugin
                 
         private Dictionary<string, string> GetAttributes(IContainer container)
         {
-            var service = container.Resolve<IOperationService>();
+            var operationService = container.Resolve<IOperationService>();
             var integrationService = container.Resolve<IPluginIntegrationService>();
             var generalConstantsService = container.Resolve<IGeneralConstantsService>();
             var credentials = container.Resolve<Resto.Front.Api.Data.Security.ICredentials>();
@@ -104,7 +104,7 @@ namespace Plugin
             var dictionary = new Dictionary<string, string>();
             try
             {
-                var deliverySettings = service.GetHostDeliverySettings();
+                var deliverySettings = operationService.GetHostDeliverySettings();
                 dictionary.Add("Terminal.Settings.DefaultDeliveryDuration",
                     deliverySettings.DefaultDeliveryDuration.ToString());
                 dictionary.Add("Terminal.Settings.DefaultSelfServiceDeliveryDuration",
@@ -117,7 +117,7 @@ namespace Plugin
 
             try
             {
-                var hostRestaurant = service.GetHostRestaurant();
+                var hostRestaurant = operationService.GetHostRestaurant();
                 dictionary.Add("Restaurant.Address", hostRestaurant.Address);
                 dictionary.Add("Restaurant.CompanyName", hostRestaurant.CompanyName);
                 dictionary.Add("Restaurant.DepartmentId", hostRestaurant.DepartmentId.ToString());
@@ -132,7 +132,7 @@ namespace Plugin
 
             try
             {
-                var hostTerminal = service.GetHostTerminal();
+                var hostTerminal = operationService.GetHostTerminal();
                 dictionary.Add("Terminal.Id", hostTerminal.Id.ToString());
                 dictionary.Add("Terminal.Name", hostTerminal.Name);
             }
@@ -143,7 +143,7 @@ namespace Plugin
 
             try
             {
-                var hostTerminalsGroup = service.GetHostTerminalsGroup();
+                var hostTerminalsGroup = operationService.GetHostTerminalsGroup();
                 dictionary.Add("Terminal.Group.Id", hostTerminalsGroup.Id.ToString());
                 dictionary.Add("Terminal.Group.Name", hostTerminalsGroup.Name);
             }
@@ -154,7 +154,7 @@ namespace Plugin
 
             try
             {
-                var hostTerminalSettings = service.GetHostTerminalSettings();
+                var hostTerminalSettings = operationService.GetHostTerminalSettings();
                 dictionary.Add("Terminal.Settings.Culture.EnglishName",
                     hostTerminalSettings.Culture?.EnglishName);
                 dictionary.Add("Terminal.Settings.Culture.Name", hostTerminalSettings.Culture?.Name);
@@ -209,7 +209,7 @@ namespace Plugin
 
             try
             {
-                var hostUser = service.GetUser(credentials);
+                var hostUser = operationService.GetUser(credentials);
                 dictionary.Add("Terminal.User.Id", hostUser.Id.ToString());
                 dictionary.Add("Terminal.User.Name", hostUser.Name);
             }

@@ -30,7 +30,7 @@ namespace Plugin.App.Services
         private readonly ILogger _logger;
         private readonly SoundPlayer _player;
         private PluginConfiguration _configuration;
-        private readonly IDictionary<SoundType, string> _playSoundPathes;
+        private readonly IDictionary<SoundType, string> _playSoundPaths;
         private readonly ITerminalService _terminalService;
         private readonly SourceCache<NotificationDto, Guid> _notificationList = new SourceCache<NotificationDto, Guid>(q => q.Id);
         private readonly CompositeDisposable _disposable = new CompositeDisposable();
@@ -62,7 +62,7 @@ namespace Plugin.App.Services
                 {NotificationLevel.Information, TimeSpan.FromSeconds(10)},
                 {NotificationLevel.Pending, TimeSpan.FromMinutes(5)}
             };
-            _playSoundPathes = new Dictionary<SoundType, string>
+            _playSoundPaths = new Dictionary<SoundType, string>
             {
                 {SoundType.New, Path.Combine(soundPath, "New.wav")},
                 {SoundType.Pending, Path.Combine(soundPath, "Pending.wav")},
@@ -110,12 +110,12 @@ namespace Plugin.App.Services
                 {
                     // One player is shared, so a new sound replaces one that is still playing. A
                     // missing or unreadable file is only logged as a warning.
-                    _player.SoundLocation = _playSoundPathes[type];
+                    _player.SoundLocation = _playSoundPaths[type];
                     _player.Play();
                 }
                 catch (Exception ex)
                 {
-                    _logger.Warning(ex, "Sound {Sound} crashed while playing {ExMessage}", _playSoundPathes[type], ex.Message);
+                    _logger.Warning(ex, "Sound {Sound} crashed while playing {ExMessage}", _playSoundPaths[type], ex.Message);
                 }
         }
 
