@@ -22,7 +22,7 @@ namespace TerminalService.SDK.RabbitMQ
         /// <summary>
         /// Конструктор
         /// </summary>
-        /// <param name="logger">Интерфейс логирования SerilogClient</param>
+        /// <param name="logger">Интерфейс логирования Serilog</param>
         public BusRabbitMQ(ILogger? logger, IConfigurationService configuration)
         {
             _logger = logger;

@@ -3,7 +3,7 @@ using System;
 namespace TerminalService.SDK.RabbitMQ.Models
 {
 	/// <summary>
-	/// Настройка подключения к шине событий RebbitMQ.
+	/// Настройка подключения к шине событий RabbitMQ.
 	/// </summary>
 	public class Configuration
 	{
